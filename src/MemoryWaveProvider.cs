@@ -1,3 +1,4 @@
+using NAudio.Wave;
 using System.IO;
 
 namespace FlexButtons
