@@ -19,8 +19,8 @@ namespace FlexButtons
             string alphabet = "abcdefghijklmnopqrstuvwxyz0123456789&'@)(:,=!.-+\"?/";
             // Indexed in step with alphabet. o_codes gives the element count, and codes bit x
             // (lowest first) set means dah. Other characters are dropped.
-            int[] codes = { 2, 1, 5, 1, 0, 4, 3, 0, 0, 14, 5, 2, 3, 1, 7, 6, 11, 2, 0, 1, 4, 8, 6, 9, 13, 3, 31, 30, 28, 24, 16, 0, 1, 3, 7, 15, 2, 30, 22, 43, 13, 7, 51, 17, 53, 42, 33, 10, 18, 12, 9 };
-            int[] o_codes = { 2, 4, 4, 3, 1, 4, 3, 4, 2, 4, 3, 4, 2, 2, 3, 4, 4, 3, 3, 1, 3, 4, 3, 4, 4, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 6, 6, 6, 6, 5, 6, 6, 5, 6, 6, 6, 5, 6, 6, 5 };
+            int[] codes = { 2, 1, 5, 1, 0, 4, 3, 0, 0, 14, 5, 2, 3, 1, 7, 6, 11, 2, 0, 1, 4, 8, 6, 9, 13, 3, 31, 30, 28, 24, 16, 0, 1, 3, 7, 15, 2, 30, 22, 45, 13, 7, 51, 17, 53, 42, 33, 10, 18, 12, 9 };
+            int[] o_codes = { 2, 4, 4, 3, 1, 4, 3, 4, 2, 4, 3, 4, 2, 2, 3, 4, 4, 3, 3, 1, 3, 4, 3, 4, 4, 4, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 5, 6, 6, 6, 5, 6, 6, 5, 6, 6, 6, 5, 6, 6, 5 };
             int index;
             // 44-byte WAVE header written as little-endian ints. The size fields are filled in
             // later.
