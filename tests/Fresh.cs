@@ -1,0 +1,39 @@
+using Microsoft.Win32;
+using System;
+using System.Diagnostics;
+using System.Windows.Forms;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace FlexButtons.Tests
+{
+    /// <summary>
+    /// Each test starts from no stored settings, as at a first start.
+    /// </summary>
+    public abstract class Fresh
+    {
+        protected Fresh()
+        {
+            Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ZALMETRO").DeleteSubKeyTree("FlexButtons", false);
+        }
+
+        // Stores settings as the Settings dialog does, before the program starts.
+        protected static void Settings(Action<RegInfo> change)
+        {
+            var regInfo = new RegInfo();
+            regInfo.ReadRegistry();
+            change(regInfo);
+            regInfo.WriteRegistry();
+        }
+
+        // Runs the window's messages until done, for five seconds at most.
+        protected static bool Pump(Func<bool> done)
+        {
+            var watch = Stopwatch.StartNew();
+            while (!done() && watch.ElapsedMilliseconds < 5000)
+                Application.DoEvents();
+            return done();
+        }
+    }
+}
