@@ -99,7 +99,7 @@ namespace FlexButtons
                         regInfo.ButtonWidth, regInfo.ButtonHeight),
                     BackColor = Color.FromArgb(int.Parse(regInfo.Colors[i], NumberStyles.HexNumber)),
                     ForeColor = Color.FromArgb(int.Parse(regInfo.FontColors[i], NumberStyles.HexNumber)),
-                    Font = new Font(regInfo.FontNames[i], float.Parse(regInfo.FontSizes[i]),
+                    Font = new Font(regInfo.FontNames[i], float.Parse(regInfo.FontSizes[i], CultureInfo.InvariantCulture),
                         (FontStyle)Enum.Parse(typeof(FontStyle), regInfo.FontStyles[i])),
                     ContextMenuStrip = ContextMenuStrip,
                 };

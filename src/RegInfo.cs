@@ -2,6 +2,7 @@ using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
 using System.Drawing;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
@@ -58,6 +59,7 @@ namespace FlexButtons
             }
             rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ZALMETRO", true);
             rk.DeleteSubKeyTree("FlexButtons", false);
+            rk.Close();
             var regCoreKey = RootPath;
 
             //======================================================================
@@ -80,7 +82,7 @@ namespace FlexButtons
             Registry.SetValue(regSubKey, "Names", new String[4]
             { "Mute", "WNB", "20M USB", "40M CW" });
             Registry.SetValue(regSubKey, "Actions", new String[4]
-                { "«RF-Slice¦WNB¦Active¦Toggle¦¦»", "«AF¦Mute¦Active¦Toggle¦¦»",
+                { "«AF¦Mute¦Active¦Toggle¦¦»", "«RF-Slice¦WNB¦Active¦Toggle¦¦»",
                 "«Frequency¦BandMode¦Active¦14.225¦USB¦»", "«Frequency¦BandMode¦Active¦7.040¦CW¦»"});
             Registry.SetValue(regSubKey, "Colors", new String[4]
                 { "FFF0F0F0", "FFF0F0F0", "FFF0F0F0", "FFF0F0F0"});
@@ -234,7 +236,7 @@ namespace FlexButtons
             this.Names = ((string[])Registry.GetValue(regSubKey, "Names",
                 new string[4] { "Mute", "WNB", "20M USB", "40M CW" }));
             this.Actions = ((string[])Registry.GetValue(regSubKey, "Actions",
-                new string[4] { "«RF-Slice¦WNB¦Active¦Toggle¦¦»", "«AF¦Mute¦Active¦Toggle¦¦»", "«Frequency¦BandMode¦Active¦14.225¦USB¦»", "«Frequency¦BandMode¦Active¦7.040¦CW¦»" }));
+                new string[4] { "«AF¦Mute¦Active¦Toggle¦¦»", "«RF-Slice¦WNB¦Active¦Toggle¦¦»", "«Frequency¦BandMode¦Active¦14.225¦USB¦»", "«Frequency¦BandMode¦Active¦7.040¦CW¦»" }));
             this.Colors = ((string[])Registry.GetValue(regSubKey, "Colors",
                 new string[4] { "FFF0F0F0", "FFF0F0F0", "FFF0F0F0", "FFF0F0F0" }));
             this.FontNames = ((string[])Registry.GetValue(regSubKey, "FontNames",
@@ -284,8 +286,8 @@ namespace FlexButtons
         {
             try
             {
-                var rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ZALMETRO\FlexButtons");
-                return rk.GetSubKeyNames();
+                using (var rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ZALMETRO\FlexButtons"))
+                    return rk.GetSubKeyNames();
             }
             catch
             {
@@ -307,10 +309,13 @@ namespace FlexButtons
         /// <summary>
         /// The new array assumes that layout occurs exactly once in Layouts; if it is absent, the
         /// last element overflows tmp and throws. Layout switches to "Default" before the subkey is
-        /// deleted, so the reload that follows never reads the deleted key.
+        /// deleted, so the reload that follows never reads the deleted key; Default itself, which
+        /// every other layout falls back to, is never deleted.
         /// </summary>
         public void DeleteLayout(String layout)
         {
+            if (String.Equals(layout, "Default", StringComparison.OrdinalIgnoreCase))
+                return;
             var tmp = new String[Layouts.Length - 1];
             int j = 0;
             for (int i = 0; i < Layouts.Length; i++)
@@ -326,6 +331,7 @@ namespace FlexButtons
 
             var rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\ZALMETRO\FlexButtons", true);
             rk.DeleteSubKey(layout);
+            rk.Close();
 
             this.ReadRegistry();
         }
@@ -341,7 +347,7 @@ namespace FlexButtons
             for (int i = 0; i < Names.Length; i++)
             {
                 Single fsize;
-                Single.TryParse(FontSizes[i], out fsize);
+                Single.TryParse(FontSizes[i], NumberStyles.Float, CultureInfo.InvariantCulture, out fsize);
                 FontStyle fstyle;
                 Enum.TryParse(FontStyles[i], out fstyle);
                 Fbutton newButton = new Fbutton(Names[i], Actions[i], Colors[i], FontNames[i], (int)(fsize * 100), FontColors[i], (int)fstyle);
@@ -372,7 +378,7 @@ namespace FlexButtons
                 actions[i] = bl.Buttons[i].Action;
                 colors[i] = bl.Buttons[i].Color;
                 fontnames[i] = bl.Buttons[i].FontName;
-                fontsizes[i] = ((float)(bl.Buttons[i].FontSize) / 100).ToString();
+                fontsizes[i] = ((float)(bl.Buttons[i].FontSize) / 100).ToString(CultureInfo.InvariantCulture);
                 fontcolors[i] = bl.Buttons[i].FontColor;
 
                 int fstyle = bl.Buttons[i].FontStyle;

@@ -22,6 +22,8 @@ namespace FlexButtons.Tests
                 form.Show();
                 var slice = form.Radio.ActiveSlice;
                 Click(form, "Mute");
+                Assert.True(slice.Mute);
+                Assert.False(slice.WNBOn);
                 Click(form, "WNB");
                 Click(form, "20M USB");
                 Assert.True(slice.Mute);

@@ -1,6 +1,7 @@
 using Microsoft.Win32;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Windows.Forms;
 using Xunit;
 
@@ -9,12 +10,15 @@ using Xunit;
 namespace FlexButtons.Tests
 {
     /// <summary>
-    /// Each test starts from no stored settings, as at a first start.
+    /// Each test starts from no stored settings, as at a first start, in the machine's culture.
     /// </summary>
     public abstract class Fresh
     {
+        private static readonly CultureInfo machineCulture = CultureInfo.CurrentCulture;
+
         protected Fresh()
         {
+            CultureInfo.CurrentCulture = machineCulture;
             Registry.CurrentUser.CreateSubKey(@"SOFTWARE\ZALMETRO").DeleteSubKeyTree("FlexButtons", false);
         }
 
@@ -25,6 +29,12 @@ namespace FlexButtons.Tests
             regInfo.ReadRegistry();
             change(regInfo);
             regInfo.WriteRegistry();
+        }
+
+        // From here on numbers are read and written with a decimal comma, as in Germany.
+        protected static void CommaDecimals()
+        {
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
         }
 
         // Runs the window's messages until done, for five seconds at most.

@@ -43,6 +43,11 @@ namespace FlexButtons.Tests
             var regInfo = new RegInfo();
             regInfo.ReadRegistry();
             Assert.Equal(new[] { "default" }, regInfo.Layouts);
+
+            // Default, which the others fall back to, stays.
+            regInfo.DeleteLayout("Default");
+            Assert.Equal(new[] { "default" }, regInfo.Layouts);
+            Assert.Equal(new[] { "Mute", "WNB", "20M USB", "40M CW" }, regInfo.Names);
         }
 
         [Fact]
@@ -70,6 +75,22 @@ namespace FlexButtons.Tests
                 Assert.Equal("CQ", button.Text);
                 Assert.Equal(9.75f, button.Font.Size);
                 Assert.Equal(FontStyle.Bold | FontStyle.Italic, button.Font.Style);
+            }
+        }
+
+        [Fact]
+        public void FontSizesKeepTheirPointUnderACommaCulture()
+        {
+            CommaDecimals();
+            var file = Path.GetTempFileName();
+            using (var form = new MainForm())
+            {
+                Assert.Equal(8.25f, form.Controls.OfType<Button>().First().Font.Size);
+                form.ExportLayout(file);
+                Assert.Contains("®825®", File.ReadAllText(file));
+
+                form.ImportLayouts(file);
+                Assert.Equal(8.25f, form.Controls.OfType<Button>().First().Font.Size);
             }
         }
     }
