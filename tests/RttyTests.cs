@@ -9,7 +9,10 @@ namespace FlexButtons.Tests
         [Fact]
         public void TheToneRunsDecodeToBaudotWithFigsAndLtrsShifts()
         {
-            var wav = Rtty.BuildStream("AB1 C").ToArray();
+            // ! has no Baudot code and is left out.
+            var wav = Rtty.BuildStream("AB!1 C").ToArray();
+            Assert.Equal(wav.Length - 8, BitConverter.ToInt32(wav, 4));
+            Assert.Equal(wav.Length - 44, BitConverter.ToInt32(wav, 40));
 
             // Each list entry is 11 ms, 485 stereo samples, of the 2125 Hz (1) or the 2295 Hz (0) tone.
             const int entrySamples = 485;
