@@ -109,8 +109,7 @@ namespace FlexButtons
         /// </summary>
         public void UpdateRegistry()
         {
-            Microsoft.Win32.RegistryKey rk = Registry.CurrentUser;
-            rk = rk.OpenSubKey(@"SOFTWARE");
+            var rk = Registry.CurrentUser.OpenSubKey(@"SOFTWARE");
             rk = rk.OpenSubKey("ZALMETRO");
             if (rk == null)
             {
@@ -129,8 +128,8 @@ namespace FlexButtons
                 return;
             }
 
-            int rv = int.Parse(rk.GetValue("Version").ToString().Split('.')[0]);
-            if (rv < 2)
+            int majorVersion = int.Parse(rk.GetValue("Version").ToString().Split('.')[0]);
+            if (majorVersion < 2)
             {
                 InitRegistry();
                 return;
@@ -196,7 +195,7 @@ namespace FlexButtons
         // Read the core registry info
         public void ReadRegistry()
         {
-            // Must run first so that the keys exist and the Layout value is valid before the reads
+            // Must run first so that the keys exist and the Layout otf is valid before the reads
             // below.
             UpdateRegistry();
 
@@ -204,7 +203,7 @@ namespace FlexButtons
             this.Layouts = this.ReadLayouts();
 
             var otf = Registry.GetValue(RootPath, "OnTop", "False").ToString();
-            // Any stored value other than exactly "False" counts as true.
+            // Any stored otf other than exactly "False" counts as true.
             OnTop = otf != null && otf != "False";
 
             otf = Registry.GetValue(RootPath, "Sidetone", "False").ToString();
@@ -231,22 +230,22 @@ namespace FlexButtons
             // Layout must already be set because it selects the subkey, so this step has to stay
             // after the Layout read.
             String regSubKey = RootPath + '\\' + this.Layout;
-            // A REG_MULTI_SZ value is returned as string[]; a value stored with another type makes
+            // A REG_MULTI_SZ otf is returned as string[]; a otf stored with another type makes
             // this cast throw.
-            this.Names = ((string[])Registry.GetValue(regSubKey, "Names",
-                new string[4] { "Mute", "WNB", "20M USB", "40M CW" }));
-            this.Actions = ((string[])Registry.GetValue(regSubKey, "Actions",
-                new string[4] { "«AF¦Mute¦Active¦Toggle¦¦»", "«RF-Slice¦WNB¦Active¦Toggle¦¦»", "«Frequency¦BandMode¦Active¦14.225¦USB¦»", "«Frequency¦BandMode¦Active¦7.040¦CW¦»" }));
-            this.Colors = ((string[])Registry.GetValue(regSubKey, "Colors",
-                new string[4] { "FFF0F0F0", "FFF0F0F0", "FFF0F0F0", "FFF0F0F0" }));
-            this.FontNames = ((string[])Registry.GetValue(regSubKey, "FontNames",
-                new string[4] { "Microsoft Sans Serif", "Microsoft Sans Serif", "Microsoft Sans Serif", "Microsoft Sans Serif" }));
-            this.FontSizes = ((string[])Registry.GetValue(regSubKey, "FontSizes",
-                new string[4] { "8.25", "8.25", "8.25", "8.25" }));
-            this.FontStyles = ((string[])Registry.GetValue(regSubKey, "FontStyles",
-                new string[4] { "Regular", "Regular", "Regular", "Regular" }));
-            this.FontColors = ((string[])Registry.GetValue(regSubKey, "FontColors",
-                new string[4] { "FF000000", "FF000000", "FF000000", "FF000000" }));
+            this.Names = (string[])Registry.GetValue(regSubKey, "Names",
+                new string[4] { "Mute", "WNB", "20M USB", "40M CW" });
+            this.Actions = (string[])Registry.GetValue(regSubKey, "Actions",
+                new string[4] { "«AF¦Mute¦Active¦Toggle¦¦»", "«RF-Slice¦WNB¦Active¦Toggle¦¦»", "«Frequency¦BandMode¦Active¦14.225¦USB¦»", "«Frequency¦BandMode¦Active¦7.040¦CW¦»" });
+            this.Colors = (string[])Registry.GetValue(regSubKey, "Colors",
+                new string[4] { "FFF0F0F0", "FFF0F0F0", "FFF0F0F0", "FFF0F0F0" });
+            this.FontNames = (string[])Registry.GetValue(regSubKey, "FontNames",
+                new string[4] { "Microsoft Sans Serif", "Microsoft Sans Serif", "Microsoft Sans Serif", "Microsoft Sans Serif" });
+            this.FontSizes = (string[])Registry.GetValue(regSubKey, "FontSizes",
+                new string[4] { "8.25", "8.25", "8.25", "8.25" });
+            this.FontStyles = (string[])Registry.GetValue(regSubKey, "FontStyles",
+                new string[4] { "Regular", "Regular", "Regular", "Regular" });
+            this.FontColors = (string[])Registry.GetValue(regSubKey, "FontColors",
+                new string[4] { "FF000000", "FF000000", "FF000000", "FF000000" });
             otf = Registry.GetValue(regSubKey, "ButtonHeight", 40).ToString();
             this.ButtonHeight = (otf == null || otf.Length == 0) ? 40 : int.Parse(otf);
             // The fallback width here is 60 while InitRegistry writes 70, so the two defaults
@@ -410,11 +409,6 @@ namespace FlexButtons
             this.FontSizes = fontsizes;
             FontStyles = fontstyles;
             FontColors = fontcolors;
-
-            ButtonHeight = bl.Height;
-            ButtonWidth = bl.Width;
-            Columns = bl.Columns;
-            this.CWXPadCount = bl.CwxPads;
         }
     }
 }
