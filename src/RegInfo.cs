@@ -195,7 +195,7 @@ namespace FlexButtons
         // Read the core registry info
         public void ReadRegistry()
         {
-            // Must run first so that the keys exist and the Layout otf is valid before the reads
+            // Must run first so that the keys exist and the Layout value is valid before the reads
             // below.
             UpdateRegistry();
 
@@ -203,7 +203,7 @@ namespace FlexButtons
             this.Layouts = this.ReadLayouts();
 
             var otf = Registry.GetValue(RootPath, "OnTop", "False").ToString();
-            // Any stored otf other than exactly "False" counts as true.
+            // Any stored value other than exactly "False" counts as true.
             OnTop = otf != null && otf != "False";
 
             otf = Registry.GetValue(RootPath, "Sidetone", "False").ToString();
@@ -230,7 +230,7 @@ namespace FlexButtons
             // Layout must already be set because it selects the subkey, so this step has to stay
             // after the Layout read.
             String regSubKey = RootPath + '\\' + this.Layout;
-            // A REG_MULTI_SZ otf is returned as string[]; a otf stored with another type makes
+            // A REG_MULTI_SZ value is returned as string[]; a value stored with another type makes
             // this cast throw.
             this.Names = (string[])Registry.GetValue(regSubKey, "Names",
                 new string[4] { "Mute", "WNB", "20M USB", "40M CW" });
